@@ -10,7 +10,8 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-public class JobTests
+// drives the example host from a fresh start, as a player would
+public abstract class HostTest
 {
     protected const string Deck = "Canvas/Deck Controller";
     protected const string ToMenu = "key Space\nkey Space";
@@ -26,7 +27,7 @@ public class JobTests
     protected const string DMTurn = "call \"" + Deck + "\" EndTurnServerRpc\nframes 1";
     protected readonly StringWriter output = new StringWriter();
 
-    public JobTests()
+    protected HostTest()
     {
         Console.SetOut(output);
         Host.Start();
@@ -45,7 +46,10 @@ public class JobTests
     protected static string Scene => SceneManager.GetActiveScene().name;
     protected static int Cards => Find(Deck).transform.Cast<Transform>().Count();
     protected static string Move(string direction) => $"call \"Player 2\" RequestMoveServerRpc {direction}\nframes 30";
+}
 
+public class JobTests : HostTest
+{
     [Fact]
     public void IntroFadesEachImageAndSkipsToTheMainMenu()
     {
@@ -200,6 +204,8 @@ public class JobTests
         Assert.Equal(new[] { "entrance 1", "entrance 7" }, room.transform.Find("Entrances").Cast<Transform>().Where(e => e.gameObject.activeSelf).Select(e => e.name));
         Assert.Equal(new Vector3(2, 0.5f, 0), Position("1 tee(Clone)/Effects/0(Clone)"));
         Assert.Equal(0, Find("1 tee(Clone)/Effects/2(Clone)").transform.eulerAngles.z, 3);
+        Run("call MasterGameManager BuildRoomClientRpc 0 true,true,true,true 0,-1,-1,-1,-1,-1,-1,-1,-1 -1.5,0 0 0\nframes 2");
+        Assert.Null(GameObject.Find("0 cross(Clone)"));
     }
 
     [Fact]
