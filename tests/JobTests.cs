@@ -43,6 +43,7 @@ public abstract class HostTest
     protected static T Get<T>(string path) => Find(path).GetComponent<T>();
     protected static string Text(string path) => Get<TextMeshProUGUI>(path).text;
     protected static Vector3 Position(string path) => Find(path).transform.position;
+    protected static float Distance(Vector3 from, string path) => MathF.Sqrt(MathF.Pow(Position(path).x - from.x, 2) + MathF.Pow(Position(path).y - from.y, 2));
     protected static string Scene => SceneManager.GetActiveScene().name;
     protected static int Cards => Find(Deck).transform.Cast<Transform>().Count();
     protected static string Move(string direction) => $"call \"Player 2\" RequestMoveServerRpc {direction}\nframes 30";
@@ -154,7 +155,11 @@ public class JobTests : HostTest
     [Fact]
     public void PickingATileCardOpensTheRoomBuilderAndARightClickCancels()
     {
-        Run(ToGame + $"\ncall \"{Deck}/Card(Clone)[0]\" PointerClick\nframes 90");
+        Run(ToGame + $"\ncall \"{Deck}/Card(Clone)[0]\" PointerClick\nframes 1");
+        var (room, effect) = (Position("Canvas/cross"), Position("Canvas/3 mobs(Clone)"));
+        Run("frames 1");
+        Assert.True(Distance(room, "Canvas/cross") < 30 && Distance(effect, "Canvas/3 mobs(Clone)") < 30);
+        Run("frames 88");
         Assert.True(Find("Canvas/RoomBuilder/background").activeSelf && Find("Canvas/RoomBuilder/Create Room").activeSelf);
         Assert.Equal(4, Find("Canvas/cross").transform.localScale.x, 3);
         Assert.Equal(new Vector3(1760, 590, 0), Position("Canvas/3 mobs(Clone)"));
@@ -162,6 +167,11 @@ public class JobTests : HostTest
         Assert.False(Find("Canvas/RoomBuilder/background").activeSelf);
         Assert.Equal(1, Find($"{Deck}/Card(Clone)[0]/Rooms/cross").transform.localScale.x, 3);
         Assert.NotNull(Find($"{Deck}/Card(Clone)[0]/Effects/3 mobs(Clone)"));
+        // the second effect of a card goes back from where it was shown
+        Run(HeroTurn + "\n" + DMTurn + $"\ncall \"{Deck}/Card(Clone)[3]\" PointerClick\nframes 90");
+        var shown = Position("Canvas/1 poison(Clone)");
+        Run("down 1\nframes 1");
+        Assert.True(Distance(shown, $"{Deck}/Card(Clone)[3]/Effects/1 poison(Clone)") < 20);
     }
 
     [Fact]
@@ -220,6 +230,7 @@ public class JobTests : HostTest
         Assert.Equal(4, Cards);
         Assert.Equal(new[] { "2", "2", "3", "3" }, Enumerable.Range(0, 4).Select(i => Text($"{Deck}/Card(Clone)[{i}]/Decay")));
         Assert.Equal("Tiles: 3", Text("Canvas/DM Energy"));
+        Assert.All(Enumerable.Range(0, 4), i => Assert.Distinct(Find($"{Deck}/Card(Clone)[{i}]/Effects").transform.Cast<Transform>().Select(e => e.name)));
     }
 
     [Fact]
@@ -231,6 +242,9 @@ public class JobTests : HostTest
         Assert.Equal(2, Get<Animator>("Player 2").GetInteger("direction"));
         Assert.Equal("95    100", Text("Canvas/Champion UI/energy"));
         Assert.Equal(0.95f, Find("Canvas/Champion UI/bar").transform.localScale.x, 3);
+        // the server's next move, then mobs: the energy counts on from the server's
+        Run("call \"Player 2\" MoveClientRpc 0,1 90 100\ncall \"Player 2\" ReduceEnergyClientRpc 25");
+        Assert.Equal("65    100", Text("Canvas/Champion UI/energy"));
     }
 
     [Fact]

@@ -22,6 +22,7 @@ public class CardEffects : MonoBehaviour
                 i--;
                 continue;
             }
+            include[currentEffect] = true;
 
             effectReference[i] = Instantiate(effects[currentEffect], transform, false);
             effectReference[i].transform.localPosition = new Vector3(0, - heighDisplacement * i, 0);

@@ -18,6 +18,7 @@ public class EffectUI : MonoBehaviour
     private float currentDeg = 0;
 
     private Vector3 toTargetVector; 
+    private Vector3 latchVector;
     private int latchIndex = -1;
 
     private bool moveTosideToggle = false;
@@ -49,7 +50,6 @@ public class EffectUI : MonoBehaviour
         resetToggle = false;
         startLatch = false;
         gameObject.GetComponent<UnityEngine.UI.Image>().raycastTarget = true;
-        Vector3 latchVector = default;
         if (currentDeg == 0)
         {
             originalLocalScale = transform.localScale.x;
@@ -63,7 +63,7 @@ public class EffectUI : MonoBehaviour
         {
             currentDeg += speed;
             float sinScale = Mathf.Sin(Mathf.Deg2Rad * currentDeg);
-            transform.localPosition = latchVector + sinScale * toTargetVector;
+            transform.localPosition = latchVector + sinScale * (toTargetVector - latchVector);
             
             float newScale = originalWorldScale + sinScale * (maxScale - originalWorldScale);
             transform.localScale = new Vector3(newScale, newScale, newScale);
@@ -92,7 +92,7 @@ public class EffectUI : MonoBehaviour
         {
             currentDeg -= speed;
             float currentSin = Mathf.Sin(Mathf.Deg2Rad * currentDeg);
-            transform.localPosition = originalLocalPosition + currentSin * targetLocalPosition;
+            transform.localPosition = originalLocalPosition + currentSin * (targetLocalPosition - originalLocalPosition);
             
             float newScale = originalLocalScale + currentSin * (targetScale - originalLocalScale);
             transform.localScale = new Vector3(newScale, newScale, newScale);

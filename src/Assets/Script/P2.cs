@@ -95,6 +95,8 @@ public class P2 : NetworkBehaviour
             anim.SetInteger("direction", 3);
         }
 
+        this.energy = energy;
+        this.maxEnergy = maxEnergy;
         heroUI.SetEnergy(energy, maxEnergy);
         
     }

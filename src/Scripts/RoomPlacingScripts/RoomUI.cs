@@ -22,6 +22,7 @@ public class RoomUI : MonoBehaviour
     private float currentDeg = 0;
 
     private Vector3 toTargetVector;
+    private Vector3 showStartPosition;
 
     private bool movetToShowToggle = false;
     private bool resetToggle = false;
@@ -46,8 +47,6 @@ public class RoomUI : MonoBehaviour
         resetToggle = false;
         gameObject.GetComponent<Image>().raycastTarget = true;
 
-        Vector3 showStartPosition = Vector3.zero;
-
         if(currentDeg == 0) 
         {   
             originalLocalScale = transform.localScale.x;
@@ -62,7 +61,7 @@ public class RoomUI : MonoBehaviour
             currentDeg += speed;
 
             float sin = Mathf.Sin(Mathf.Deg2Rad * currentDeg);
-            transform.localPosition = showStartPosition + (sin * toTargetVector);
+            transform.localPosition = showStartPosition + (sin * (toTargetVector - showStartPosition));
             float scale = originalWorldScale + sin * (maxScale - originalWorldScale);
             transform.localScale = new Vector3(scale,scale,scale);
         }
@@ -88,7 +87,7 @@ public class RoomUI : MonoBehaviour
             currentDeg -= speed;
 
             float sin = Mathf.Sin(Mathf.Deg2Rad * currentDeg);
-            transform.localPosition = originalLocalPosition + (sin * targetLocalPosition);
+            transform.localPosition = originalLocalPosition + (sin * (targetLocalPosition - originalLocalPosition));
             float scale = originalLocalScale + sin * (targetScale - originalLocalScale);
             transform.localScale = new Vector3(scale,scale,scale);
         }
