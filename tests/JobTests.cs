@@ -43,7 +43,11 @@ public abstract class HostTest
     protected static T Get<T>(string path) => Find(path).GetComponent<T>();
     protected static string Text(string path) => Get<TextMeshProUGUI>(path).text;
     protected static Vector3 Position(string path) => Find(path).transform.position;
-    protected static float Distance(Vector3 from, string path) => MathF.Sqrt(MathF.Pow(Position(path).x - from.x, 2) + MathF.Pow(Position(path).y - from.y, 2));
+    protected static float Distance(Vector3 from, string path)
+    {
+        var step = Position(path) - from;
+        return MathF.Sqrt(step.x * step.x + step.y * step.y);
+    }
     protected static string Scene => SceneManager.GetActiveScene().name;
     protected static int Cards => Find(Deck).transform.Cast<Transform>().Count();
     protected static string Move(string direction) => $"call \"Player 2\" RequestMoveServerRpc {direction}\nframes 30";
