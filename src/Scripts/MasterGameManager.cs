@@ -17,7 +17,7 @@ public class MasterGameManager : NetworkBehaviour
 			DM.GetComponent<NetworkObject>().ChangeOwnership(NetworkManager.ServerClientId);
 
 			// change player 2s ownership
-			P2.GetComponent<NetworkObject>().ChangeOwnership((ulong)1);
+			P2.GetComponent<NetworkObject>().ChangeOwnership(1);
 		}
 	}
 

@@ -72,9 +72,7 @@ public class P2 : NetworkBehaviour
     [ClientRpc]
     private void MoveClientRpc(Vector2 newPosition, short energy, short maxEnergy)
     {
-        Vector2 direction = default(Vector2);
-        Vector2 arg = newPosition - (Vector2)base.gameObject.transform.position;
-        direction = arg.normalized;
+        Vector2 direction = (newPosition - (Vector2)transform.position).normalized;
         
         //Update position of players
         this.transform.position = newPosition;
