@@ -16,7 +16,7 @@ public class Intro : MonoBehaviour
         }
 
         currentDeg += 0.1f;
-        float opacity = Mathf.Sin(Mathf.PI / 180 * currentDeg);
+        float opacity = Mathf.Sin(Mathf.Deg2Rad * currentDeg);
 
         introSequence[index].GetComponent<Image>().color = new Color(1, 1, 1, opacity);
 
