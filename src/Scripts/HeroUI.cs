@@ -46,8 +46,8 @@ public class HeroUI : NetworkBehaviour
         effectsArray[effectIndex].SetActive(true);
         if (effectIndex < 2)
         {
-            string tempNum = (int.Parse(effectsArray[effectIndex].transform.Find("effect stacks").GetComponent<TextMeshProUGUI>().text) + 1).ToString();
-            effectsArray[effectIndex].transform.Find("effect stacks").GetComponent<TextMeshProUGUI>().SetText(tempNum);
+            string stacks = (int.Parse(effectsArray[effectIndex].transform.Find("effect stacks").GetComponent<TextMeshProUGUI>().text) + 1).ToString();
+            effectsArray[effectIndex].transform.Find("effect stacks").GetComponent<TextMeshProUGUI>().SetText(stacks);
         }
 
         int index = 0;

@@ -107,9 +107,9 @@ public class Room : NetworkBehaviour
         if (Input.GetKeyDown(KeyCode.R))
         {
             gameObject.transform.eulerAngles += new Vector3(0, 0, -90);
-            foreach (Transform entranceObject in transform.Find("Effects"))
+            foreach (Transform effect in transform.Find("Effects"))
             {
-                entranceObject.GetComponent<Effects>().ResetRotation();
+                effect.GetComponent<Effects>().ResetRotation();
             }
             rotation = (short)(++rotation % 4);
         }

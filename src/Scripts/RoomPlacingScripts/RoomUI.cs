@@ -121,9 +121,9 @@ public class RoomUI : MonoBehaviour
         }
 
         int entranceActivated = cardReference.GetComponent<Card>().GetEntranceCount();
-        foreach (Transform effect in transform.Find("Entrance").transform)
+        foreach (Transform entranceObject in transform.Find("Entrance").transform)
         {   
-            if(effect.GetComponent<Entrance>().IsActive())
+            if(entranceObject.GetComponent<Entrance>().IsActive())
             {
                 entranceActivated--;
             }
